@@ -1,0 +1,18 @@
+using System;
+
+namespace AppToolkit
+{
+    /// <summary>
+    /// 错误报告。
+    /// </summary>
+    class ErrorReporter
+    {
+        /// <summary>
+        /// 保存异常信息。
+        /// </summary>
+        /// <param name="ex">异常。</param>
+        public static void save(Exception ex)
+        {
+        }
+    }
+}
