@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace AppToolkit
 {
@@ -13,6 +14,7 @@ namespace AppToolkit
         /// <param name="ex">异常。</param>
         public static void save(Exception ex)
         {
+            File.AppendAllText("error.log", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + ex + "\r\n");
         }
     }
 }

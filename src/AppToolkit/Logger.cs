@@ -18,9 +18,14 @@ namespace AppToolkit
         public static loglevel console_level { get; set; }
 
         /// <summary>
-        /// console_init and file_init are never called here, so the levels stay none (nothing
-        /// logged) until a caller sets them.
+        /// 首次使用时，根据命令行参数或配置初始化控制台和文件日志输出等级。
         /// </summary>
+        static Logger()
+        {
+            console_init();
+            file_init();
+        }
+
         static void console_init()
         {
             // 根据环境变量，初始化控制台日志输出等级。
