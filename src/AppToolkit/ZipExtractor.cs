@@ -122,9 +122,10 @@ namespace AppToolkit
             void setpercentage(string currentfile)
             {
                 // Progress is the byte position in the package, e.g. 5,000 of 20,000 bytes gives
-                // 25; the event fires only when the whole number changes.
+                // 25; the event fires only when the whole number rises. The decoder reads ahead, so
+                // the position falls back when the next entry starts and no lower value is sent.
                 var p = (int)((double)reader.Position / xzfilelen * 100);
-                if (p != percentage)
+                if (p > percentage)
                 {
                     UnzipProgressChanged?.Invoke(this, new UnzipProgressChangedEventArgs(p, currentfile, null));
                     percentage = p;
