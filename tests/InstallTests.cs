@@ -82,13 +82,12 @@ namespace tests
 
             var installpath = "D:" + cfg.Path;
             var installdir = Path.Combine(home, installpath);
-            foreach (var (name, data) in basefiles)
+            foreach (var files in new[] { basefiles, appfiles })
             {
-                Assert.Equal(data, File.ReadAllBytes(Path.Combine(installdir, name)));
-            }
-            foreach (var (name, data) in appfiles)
-            {
-                Assert.Equal(data, File.ReadAllBytes(Path.Combine(installdir, name)));
+                foreach (var (name, data) in files)
+                {
+                    Assert.Equal(data, File.ReadAllBytes(Path.Combine(installdir, name)));
+                }
             }
             var shortcut = File.ReadAllText(Path.Combine(home, "Desktop", cfg.Name + ".lnk"));
             Assert.Contains("TargetPath=" + Path.Combine(installpath, cfg.Start) + "\r\n", shortcut);
