@@ -15,8 +15,8 @@ namespace tests
         public void xconfig_loads_every_key()
         {
             var cfg = new xconfig();
-            cfg.LoadFromText("appid=1\r\ntitle=T\r\nndp46=0\r\nopensxzurl=a\r\nopensxzurlalt=b\r\nappxzurl=c\r\nappxzurlalt=d\r\npath=/p\r\nname=N\r\nstart=s.exe\r\n");
-            Assert.Equal(new[] { "1", "T", "a", "b", "c", "d", "/p", "N", "s.exe" },
+            cfg.LoadFromText("appid=1\r\ntitle=T\r\nndp46=0\r\nopensxzurl=a\r\nopensxzurlalt=b\r\nappxzurl=c?v=1\r\nappxzurlalt=d\r\npath=/p\r\nname=N\r\nstart=s.exe\r\n");
+            Assert.Equal(new[] { "1", "T", "a", "b", "c?v=1", "d", "/p", "N", "s.exe" },
                 new[] { cfg.AppID, cfg.Title, cfg.OpensXzUrl, cfg.OpensXzUrlalt, cfg.AppXzUrl, cfg.AppXzUrlalt, cfg.Path, cfg.Name, cfg.Start });
             Assert.False(cfg.NDP46);
             Assert.Throws<IndexOutOfRangeException>(() => cfg.LoadFromText("other=1"));

@@ -45,6 +45,11 @@ namespace tests
             badmd5[badmd5.Length - 6] ^= 0xFF;
             Assert.Equal("文件 a.txt 校验失败", unzip(badmd5, dest)!.Message);
 
+            // 原始长度（名字之后的 4 字节）比解压出的数据长。
+            var shortdata = (byte[])good.Clone();
+            shortdata[8]++;
+            Assert.Equal("文件 a.txt 校验失败", unzip(shortdata, dest)!.Message);
+
             Assert.Equal("无效文件 ../x", unzip(Package.build(("../x", new byte[] { 1 })), dest)!.Message);
             Assert.False(File.Exists(Path.Combine(dir, "x")));
         }
@@ -58,12 +63,23 @@ namespace tests
             new Random(1).NextBytes(a);
             new Random(2).NextBytes(b);
             var progress = new List<UnzipProgressChangedEventArgs>();
-            Assert.Null(unzip(Package.build(("sub/a.bin", a), ("sub/b.bin", b)), dest, progress));
+            // 文件时间是 UTC，与本机时区无关。
+            var tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Shanghai");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.Null(unzip(Package.build(("sub/a.bin", a), ("sub/b.bin", b)), dest, progress));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
 
             Assert.Equal(a, File.ReadAllBytes(Path.Combine(dest, "sub", "a.bin")));
             Assert.Equal(b, File.ReadAllBytes(Path.Combine(dest, "sub", "b.bin")));
-            var expected = DateTimeOffset.FromUnixTimeSeconds(Package.time).UtcDateTime;
-            Assert.True(Math.Abs((File.GetLastWriteTimeUtc(Path.Combine(dest, "sub", "b.bin")) - expected).TotalHours) <= 14);
+            Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(Package.time).UtcDateTime, File.GetLastWriteTimeUtc(Path.Combine(dest, "sub", "b.bin")));
             Assert.Equal("sub/a.bin", progress[0].CurrentFile);
             Assert.Equal("sub/b.bin", progress[progress.Count - 1].CurrentFile);
             for (int i = 1; i < progress.Count; i++)

@@ -71,10 +71,10 @@ namespace AppToolkit
             }
             else
             {
+                // A missing resource gives a null stream, and the decode call then throws.
                 using (var ms = new MemoryStream())
+                using (var s = __asm.GetManifestResourceStream(path))
                 {
-                    // A missing resource gives a null stream, and the decode call then throws.
-                    var s = __asm.GetManifestResourceStream(path);
                     // Names ending in ".gif" are only XOR-decoded at the start; all other names
                     // are expected to be raw deflate data.
                     if (path.EndsWith(".gif"))

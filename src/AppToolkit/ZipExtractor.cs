@@ -22,8 +22,8 @@ namespace AppToolkit
         /// <param name="destpath"></param>
         public void unzip(string xzpath, string destpath)
         {
-            // With this overload the worker disposes the file stream after a successful unzip;
-            // after a failure it is left open.
+            // With this overload the worker disposes the file stream when the unzip ends, whether
+            // it succeeds or fails.
             var reader = File.OpenRead(xzpath);
             unzip(reader, destpath);
         }
@@ -49,10 +49,9 @@ namespace AppToolkit
             {
                 try
                 {
-                    unzip_(reader, destpath);
-                    if (!leaveOpen)
+                    using (leaveOpen ? null : reader)
                     {
-                        using (reader) { }
+                        unzip_(reader, destpath);
                     }
                     UnzipCompleted?.Invoke(this, new AsyncCompletedEventArgs(null, false, null));
                 }
@@ -179,9 +178,13 @@ namespace AppToolkit
                         int totalread = 0, read;
                         while (totalread < origlen)
                         {
-                            // Read returns 0 at the end of deflate data; if the data is shorter
-                            // than origlen, this loop never ends.
+                            // Read returns 0 at the end of deflate data; data shorter than
+                            // origlen fails the entry's check.
                             read = decrpt.Read(buff2, 0, Math.Min(buff2.Length, origlen - totalread));
+                            if (read == 0)
+                            {
+                                throw new Exception("文件 " + xzfilename + " 校验失败");
+                            }
                             totalread += read;
                             writer.Write(buff2, 0, read);
                             hasher.TransformBlock(buff2, 0, read, buff2, 0);
@@ -205,9 +208,9 @@ namespace AppToolkit
                 // 恢复文件的修改时间。
                 //
                 int utc = readint();
-                // The time is seconds since 1970-01-01. Because this DateTime is Unspecified,
-                // ToUniversalTime treats it as local time and shifts it by the machine's offset.
-                DateTime dt = new DateTime(1970, 1, 1);
+                // The time is seconds since 1970-01-01 UTC; the DateTime is UTC, so ToUniversalTime
+                // leaves it as it is.
+                DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                 dt = dt.AddSeconds(utc);
                 dt = dt.ToUniversalTime();
                 var fileinfo = new FileInfo(destfile)

@@ -101,7 +101,7 @@ namespace AppToolkit
             {
                 if (pos >= _env_args.Length)
                 {
-                    return defval;
+                    return ConfigString(name, defval);
                 }
                 return _env_args[pos];
             }

@@ -41,7 +41,7 @@ namespace setup
         /// </summary>
         DialogResult msgbox(string message, MessageBoxIcon icon = MessageBoxIcon.Error, MessageBoxButtons buttons = MessageBoxButtons.OK, string? title = null)
         {
-            return MessageBox.Show(this, message, title ?? "安装程序", buttons, icon);
+            return (DialogResult)Invoke(new Func<DialogResult>(() => MessageBox.Show(this, message, title ?? "安装程序", buttons, icon)));
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace setup
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            if (Directory.GetFiles(installpath).Length == 0)
+            if (installpath != null && Directory.GetFiles(installpath).Length == 0)
             {
                 Directory.Delete(installpath);
             }
@@ -140,6 +140,7 @@ namespace setup
             };
             wc.DownloadFileCompleted += (s1, e1) =>
             {
+                wc.Dispose();
                 if (e1.Cancelled)
                 {
                     msgbox("安装失败。" + title + "下载被取消。");
@@ -206,12 +207,12 @@ namespace setup
         /// </summary>
         void checkosverion()
         {
-            ProgressStatusLbel.Text = "正在检查系统配置...";
+            setstatus("正在检查系统配置...");
             var ver = Environment.OSVersion.Version;
             if (ver.Major * 100 + ver.Minor < 601)
             {
                 msgbox("您的系统不满足安装需求，至少需要 Windows 7 SP1 以上版本。");
-                Close();
+                Invoke(new Action(Close));
                 return;
             }
             if (ver.Major == 6 && ver.Minor == 1 && ver.Build == 7600)
@@ -229,7 +230,7 @@ namespace setup
                     {
                     }
                 }
-                Close();
+                Invoke(new Action(Close));
                 return;
             }
             checkdotnetversion();
@@ -240,7 +241,7 @@ namespace setup
         /// </summary>
         void checkdotnetversion()
         {
-            ProgressStatusLbel.Text = "正在检查运行环境...";
+            setstatus("正在检查运行环境...");
             if (CoreUtilities.dotnetrelease < ndprelease)
             {
                 downloadndp();
@@ -260,18 +261,16 @@ namespace setup
 
         void installndp(string installfilename)
         {
-            ProgressStatusLbel.Text = "正在安装 ......";
-            ProgressPercentageLabel.Text = string.Empty;
-            TheProgressBar.Value = 0;
+            setstatus("正在安装 ......", -1);
             var proc = new Process();
             proc.StartInfo.FileName = installfilename;
             proc.StartInfo.Arguments = "/norestart /passive /showrmui";
             proc.EnableRaisingEvents = true;
             void clean(string message)
             {
-                Hide();
+                Invoke(new Action(Hide));
                 msgbox(message + "可以尝试再次运行安装程序，如果问题依然，请联系客服人员处理。");
-                Close();
+                Invoke(new Action(Close));
             }
             proc.Exited += (s1, e1) =>
             {
@@ -297,11 +296,12 @@ namespace setup
                     }
                     else if (code == 1602) // MSI_ERROR_USERCANCEL
                     {
-                        Close();
+                        Invoke(new Action(Close));
                     }
                     else if (code == 1641 || code == 3010) // restart
                     {
                         needrestart = true;
+                        downloadcefsharp();
                     }
                     else if (code == 5100)
                     {
@@ -330,14 +330,11 @@ namespace setup
 
         void unzipcefsharp(string path)
         {
-            ProgressStatusLbel.Text = "准备复制基础文件...";
-            ProgressPercentageLabel.Text = "";
+            setstatus("准备复制基础文件...", -1);
             var zip = new ZipExtractor();
             zip.UnzipProgressChanged += (s1, e1) =>
             {
-                ProgressStatusLbel.Text = "正在复制 " + e1.CurrentFile + "...";
-                TheProgressBar.Value = e1.ProgressPercentage;
-                ProgressPercentageLabel.Text = e1.ProgressPercentage + "%";
+                setstatus("正在复制 " + e1.CurrentFile + "...", e1.ProgressPercentage);
             };
             zip.UnzipCompleted += (s1, e1) =>
             {
@@ -348,8 +345,7 @@ namespace setup
                 }
                 else if (e1.Error != null)
                 {
-                    ProgressStatusLbel.Text = "安装失败";
-                    ProgressPercentageLabel.Text = "";
+                    setstatus("安装失败", -1);
                     msgbox("安装失败。" + e1.Error.GetBaseException().Message);
                     ok = false;
                 }
@@ -360,7 +356,7 @@ namespace setup
                 deletefile(path);
                 if (!ok)
                 {
-                    Close();
+                    Invoke(new Action(Close));
                 }
             };
             zip.unzip(path, installpath);
@@ -403,7 +399,7 @@ namespace setup
                 deletefile(filename);
                 if (!ok)
                 {
-                    Close();
+                    Invoke(new Action(Close));
                 }
             };
             zip.unzip(filename, installpath);
@@ -411,8 +407,11 @@ namespace setup
 
         void createshortcut(string name, string path, string desc)
         {
-            ProgressStatusLbel.Text = "创建桌面快捷方式...";
-            ProgressPercentageLabel.Text = "";
+            Invoke(new Action(() =>
+            {
+                ProgressStatusLbel.Text = "创建桌面快捷方式...";
+                ProgressPercentageLabel.Text = "";
+            }));
             //创建一个快捷方式对象
             string rlink = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             string link = Path.Combine(rlink, name + ".lnk");
@@ -445,15 +444,21 @@ namespace setup
         void finish(string exe)
         {
             AppHost.beacon(1);
-            ProgressStatusLbel.Text = "安装成功";
-            ProgressPercentageLabel.Text = "";
+            Invoke(new Action(() =>
+            {
+                ProgressStatusLbel.Text = "安装成功";
+                ProgressPercentageLabel.Text = "";
+            }));
             if (needrestart)
             {
                 msgbox("安装成功，在桌面上已创建快捷方式。但可能系统重新启动才能生效，请手动重启。", MessageBoxIcon.Exclamation);
                 return;
             }
-            ProgressStatusLbel.Text = "安装成功。正在启动程序...（请注意任务栏上是否已经启动，只是没有显示在前面）";
-            ProgressPercentageLabel.Visible = false;
+            Invoke(new Action(() =>
+            {
+                ProgressStatusLbel.Text = "安装成功。正在启动程序...（请注意任务栏上是否已经启动，只是没有显示在前面）";
+                ProgressPercentageLabel.Visible = false;
+            }));
             try
             {
                 using (var p = new Process())
@@ -483,7 +488,7 @@ namespace setup
                         //no code
                     }
                 }
-                Close();
+                Invoke(new Action(Close));
             }
             catch
             {

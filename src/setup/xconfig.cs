@@ -49,7 +49,7 @@ namespace setup
             var lines = text.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < lines.Length; i++)
             {
-                var fs = lines[i].Split(['=']);
+                var fs = lines[i].Split(['='], 2);
                 var key = fs[0];
                 var val = fs[1];
                 switch (key)

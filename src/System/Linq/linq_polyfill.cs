@@ -41,15 +41,15 @@ namespace System.Linq
         /// <returns>如果在源序列中找到该值，则为 true；否则为 false。</returns>
         public static bool Contains<TSource>(this IEnumerable<TSource> source, TSource value)
         {
-            // Collections use their own Contains; otherwise Equals is called on each element,
-            // which throws on a null element.
+            // Collections use their own Contains; otherwise each element is compared with the
+            // default equality comparer, which also matches null elements.
             if (source is ICollection<TSource> is2)
             {
                 return is2.Contains(value);
             }
             foreach (TSource local in source)
             {
-                if (local.Equals(value))
+                if (EqualityComparer<TSource>.Default.Equals(local, value))
                 {
                     return true;
                 }
