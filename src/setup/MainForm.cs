@@ -51,7 +51,7 @@ namespace setup
         {
             Action<string> myUpdateDelegate = (string tt) =>
             {
-                ProgressStatusLbel.Text = tt;
+                ProgressStatusLabel.Text = tt;
             };
             this.Invoke(myUpdateDelegate, title);
         }
@@ -193,7 +193,7 @@ namespace setup
             }
             if (AppHost.Config.NDP46)
             {
-                checkosverion();
+                checkosversion();
             }
             else
             {
@@ -205,7 +205,7 @@ namespace setup
         /// <summary>
         /// 判断操作系统。
         /// </summary>
-        void checkosverion()
+        void checkosversion()
         {
             setstatus("正在检查系统配置...");
             var ver = Environment.OSVersion.Version;
@@ -409,12 +409,12 @@ namespace setup
         {
             Invoke(new Action(() =>
             {
-                ProgressStatusLbel.Text = "创建桌面快捷方式...";
+                ProgressStatusLabel.Text = "创建桌面快捷方式...";
                 ProgressPercentageLabel.Text = "";
             }));
             //创建一个快捷方式对象
-            string rlink = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
-            string link = Path.Combine(rlink, name + ".lnk");
+            string desktop = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+            string link = Path.Combine(desktop, name + ".lnk");
             var shell = new WshShell();
             IWshShortcut shortcut = ((IWshShell3)shell).CreateShortcut(link) as IWshShortcut;
             //指定目标路径
@@ -446,7 +446,7 @@ namespace setup
             AppHost.beacon(1);
             Invoke(new Action(() =>
             {
-                ProgressStatusLbel.Text = "安装成功";
+                ProgressStatusLabel.Text = "安装成功";
                 ProgressPercentageLabel.Text = "";
             }));
             if (needrestart)
@@ -456,7 +456,7 @@ namespace setup
             }
             Invoke(new Action(() =>
             {
-                ProgressStatusLbel.Text = "安装成功。正在启动程序...（请注意任务栏上是否已经启动，只是没有显示在前面）";
+                ProgressStatusLabel.Text = "安装成功。正在启动程序...（请注意任务栏上是否已经启动，只是没有显示在前面）";
                 ProgressPercentageLabel.Visible = false;
             }));
             try
@@ -505,7 +505,7 @@ namespace setup
 
         private System.Windows.Forms.ProgressBar TheProgressBar;
         private System.Windows.Forms.Label ProgressPercentageLabel;
-        private System.Windows.Forms.Label ProgressStatusLbel;
+        private System.Windows.Forms.Label ProgressStatusLabel;
         private System.Windows.Forms.Label InstallPathLabel;
         private Label VersionLabel;
 
@@ -532,7 +532,7 @@ namespace setup
         {
             this.TheProgressBar = new System.Windows.Forms.ProgressBar();
             this.ProgressPercentageLabel = new System.Windows.Forms.Label();
-            this.ProgressStatusLbel = new System.Windows.Forms.Label();
+            this.ProgressStatusLabel = new System.Windows.Forms.Label();
             this.InstallPathLabel = new System.Windows.Forms.Label();
             this.VersionLabel = new System.Windows.Forms.Label();
             this.SuspendLayout();
@@ -552,14 +552,14 @@ namespace setup
             this.ProgressPercentageLabel.TabIndex = 1;
             this.ProgressPercentageLabel.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             // 
-            // ProgressStatusLbel
+            // ProgressStatusLabel
             // 
-            this.ProgressStatusLbel.Location = new System.Drawing.Point(9, 12);
-            this.ProgressStatusLbel.Name = "ProgressStatusLbel";
-            this.ProgressStatusLbel.Size = new System.Drawing.Size(476, 20);
-            this.ProgressStatusLbel.TabIndex = 2;
-            this.ProgressStatusLbel.Text = "正在初始化安装程序...";
-            this.ProgressStatusLbel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.ProgressStatusLabel.Location = new System.Drawing.Point(9, 12);
+            this.ProgressStatusLabel.Name = "ProgressStatusLabel";
+            this.ProgressStatusLabel.Size = new System.Drawing.Size(476, 20);
+            this.ProgressStatusLabel.TabIndex = 2;
+            this.ProgressStatusLabel.Text = "正在初始化安装程序...";
+            this.ProgressStatusLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // InstallPathLabel
             // 
@@ -590,7 +590,7 @@ namespace setup
             this.ClientSize = new System.Drawing.Size(584, 106);
             this.Controls.Add(this.VersionLabel);
             this.Controls.Add(this.InstallPathLabel);
-            this.Controls.Add(this.ProgressStatusLbel);
+            this.Controls.Add(this.ProgressStatusLabel);
             this.Controls.Add(this.ProgressPercentageLabel);
             this.Controls.Add(this.TheProgressBar);
             this.Font = new System.Drawing.Font("Verdana", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
