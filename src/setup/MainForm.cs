@@ -172,11 +172,7 @@ namespace setup
 
         void startinstall()
         {
-            void cx()
-            {
-                check360();
-            }
-            new Action(cx).BeginInvoke(null, null);
+            new Action(check360).BeginInvoke(null, null);
         }
 
         void check360()
@@ -221,7 +217,7 @@ namespace setup
                 {
                     try
                     {
-                        using (System.Diagnostics.Process.Start("https://www.microsoft.com/zh-CN/download/details.aspx?id=5842"))
+                        using (Process.Start("https://www.microsoft.com/zh-CN/download/details.aspx?id=5842"))
                         {
                             //no code
                         }
@@ -254,9 +250,7 @@ namespace setup
 
         void downloadndp()
         {
-#pragma warning disable CS0162 // 检测到无法访问的代码
             download(ndpname, [ndpdownloadurl], Path.Combine(installpath, tempprefix + "ms-ndpsetup.exe"), installndp);
-#pragma warning restore CS0162 // 检测到无法访问的代码
         }
 
         void installndp(string installfilename)
@@ -390,11 +384,7 @@ namespace setup
                 }
                 else
                 {
-                    void cx()
-                    {
-                        createshortcut(AppHost.Config.Name, Path.Combine(installpath, AppHost.Config.Start), AppHost.Config.Title);
-                    }
-                    new Action(cx).BeginInvoke(null, null);
+                    new Action(() => createshortcut(AppHost.Config.Name, Path.Combine(installpath, AppHost.Config.Start), AppHost.Config.Title)).BeginInvoke(null, null);
                 }
                 deletefile(filename);
                 if (!ok)
@@ -416,7 +406,7 @@ namespace setup
             string desktop = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             string link = Path.Combine(desktop, name + ".lnk");
             var shell = new WshShell();
-            IWshShortcut shortcut = ((IWshShell3)shell).CreateShortcut(link) as IWshShortcut;
+            IWshShortcut shortcut = shell.CreateShortcut(link) as IWshShortcut;
             //指定目标路径
             shortcut.TargetPath = path;
             //设置起始位置
@@ -434,11 +424,7 @@ namespace setup
             {
                 msgbox("桌面快捷方式创建失败。可以手动在桌面上创建指向 " + path + " 的快捷方式以便使用。");
             }
-            void cx()
-            {
-                finish(path);
-            }
-            new Action(cx).BeginInvoke(null, null);
+            new Action(() => finish(path)).BeginInvoke(null, null);
         }
 
         void finish(string exe)
@@ -478,7 +464,7 @@ namespace setup
                             p.Refresh();
                             if (p.MainWindowHandle != IntPtr.Zero)
                             {
-                                xwin32.ShowWindow(p.MainWindowHandle, 5);
+                                xwin32.ShowWindow(p.MainWindowHandle, xwin32.SW_SHOW);
                                 break;
                             }
                         }
