@@ -149,7 +149,7 @@ namespace AppToolkit
                 Logger.Verbose("file: " + xzfilename);
                 setpercentage(xzfilename);
                 var origlen = readint();
-                var orgzlen = readint();
+                var ziplen = readint();
                 // The full path must stay under destroot, so names such as "..\x" or absolute
                 // paths are rejected before any file is written.
                 var destfile = Path.GetFullPath(Path.Combine(destpath, xzfilename));
@@ -163,8 +163,8 @@ namespace AppToolkit
                     Directory.CreateDirectory(destfiledir);
                 }
                 // DeflateStream reads ahead past the entry, so the position after the compressed
-                // data is computed from orgzlen before decoding starts.
-                var zip2pos = reader.Position + orgzlen;
+                // data is computed from ziplen before decoding starts.
+                var md5pos = reader.Position + ziplen;
                 byte[] destmd5;
                 using (var writer = File.OpenWrite(destfile))
                 {
@@ -173,14 +173,14 @@ namespace AppToolkit
                     writer.SetLength(0);
                     // 解压数据到目标文件。
                     using (var hasher = MD5.Create())
-                    using (var decrpt = new DeflateStream(reader, CompressionMode.Decompress, true))
+                    using (var decompressor = new DeflateStream(reader, CompressionMode.Decompress, true))
                     {
                         int totalread = 0, read;
                         while (totalread < origlen)
                         {
                             // Read returns 0 at the end of deflate data; data shorter than
                             // origlen fails the entry's check.
-                            read = decrpt.Read(buff2, 0, Math.Min(buff2.Length, origlen - totalread));
+                            read = decompressor.Read(buff2, 0, Math.Min(buff2.Length, origlen - totalread));
                             if (read == 0)
                             {
                                 throw new Exception("文件 " + xzfilename + " 校验失败");
@@ -195,7 +195,7 @@ namespace AppToolkit
                     }
                     // Seeks back to the exact end of the compressed data to reach the stored MD5,
                     // whatever the decoder has read ahead.
-                    reader.Seek(zip2pos, SeekOrigin.Begin);
+                    reader.Seek(md5pos, SeekOrigin.Begin);
                     var orgmd5 = new byte[16];
                     reader.Read(orgmd5, 0, orgmd5.Length);
                     if (!arrayequal(destmd5, orgmd5))
@@ -207,16 +207,11 @@ namespace AppToolkit
                 //
                 // 恢复文件的修改时间。
                 //
-                int utc = readint();
-                // The time is seconds since 1970-01-01 UTC; the DateTime is UTC, so ToUniversalTime
-                // leaves it as it is.
+                int unixtime = readint();
+                // The time is seconds since 1970-01-01 UTC.
                 DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-                dt = dt.AddSeconds(utc);
-                dt = dt.ToUniversalTime();
-                var fileinfo = new FileInfo(destfile)
-                {
-                    LastWriteTimeUtc = dt
-                };
+                dt = dt.AddSeconds(unixtime);
+                new FileInfo(destfile).LastWriteTimeUtc = dt;
             }
         }
 
@@ -227,24 +222,24 @@ namespace AppToolkit
         #endregion
 
         /// <summary>
-        /// （由 Unzip 方法）异步操作的进度发生变化时触发的事件。类相关
+        /// （由 Unzip 方法）异步操作的进度发生变化时触发的事件。
         /// </summary>
         public event UnzipProgressChangedEventHandler UnzipProgressChanged;
         /// <summary>
-        /// （由 Unzip 方法）异步操作执行完毕后触发的事件。类相关
+        /// （由 Unzip 方法）异步操作执行完毕后触发的事件。
         /// </summary>
         public event UnzipCompletedEventHandler UnzipCompleted;
         /// <summary>
-        /// 表示处理 UnzipProgressChanged 事件的方法。类相关
+        /// 表示处理 UnzipProgressChanged 事件的方法。
         /// </summary>
         public delegate void UnzipProgressChangedEventHandler(object sender, UnzipProgressChangedEventArgs e);
         /// <summary>
-        /// 表示处理 UnzipCompleted 事件的方法。类相关
+        /// 表示处理 UnzipCompleted 事件的方法。
         /// </summary>
         public delegate void UnzipCompletedEventHandler(object sender, AsyncCompletedEventArgs e);
     }
     /// <summary>
-    /// 包含异步压缩及解压操作的进度更改信息的类。类相关
+    /// 包含异步压缩及解压操作的进度更改信息的类。
     /// </summary>
     [ComVisible(true)]
     public class UnzipProgressChangedEventArgs : ProgressChangedEventArgs
