@@ -119,9 +119,8 @@ namespace AppToolkit
             {
                 return;
             }
-            var type_of_loglevel = typeof(loglevel);
             var ll = loglevel.none;
-            var names = Enum.GetNames(type_of_loglevel);
+            var names = Enum.GetNames(typeof(loglevel));
             foreach (var part in level.Split(','))
             {
                 // Only the first letter of each part is matched, against the enum names in
@@ -130,7 +129,7 @@ namespace AppToolkit
                 var fn = names.FirstOrDefault(x => x[0] == part[0]);
                 if (fn != null)
                 {
-                    ll |= (loglevel)Enum.Parse(type_of_loglevel, fn);
+                    ll |= (loglevel)Enum.Parse(typeof(loglevel), fn);
                 }
             }
             change(ll);

@@ -3,7 +3,7 @@ using System.IO.Compression;
 
 namespace AppToolkit
 {
-    class StreamCodec   // deflate + en/de 
+    class StreamCodec
     {
         /// <summary>
         /// 从一个数据流中读取压缩数据，解压后写入到另一个数据流。

@@ -13,9 +13,8 @@ namespace AppToolkit
     {
         public static bool HasFlag(this System.Enum e, System.Enum flag)
         {
-            Type type = typeof(int);
-            int v = (int)Convert.ChangeType(e, type);
-            int f = (int)Convert.ChangeType(flag, type);
+            int v = (int)Convert.ChangeType(e, typeof(int));
+            int f = (int)Convert.ChangeType(flag, typeof(int));
             return (v & f) == f;
         }
 

@@ -43,13 +43,13 @@ namespace setup
 
         public static void beacon(int stage)
         {
-            var wc = new System.Net.WebClient();
+            var wc = new WebClient();
             wc.DownloadStringAsync(new Uri("http://stats.example:3000/r/TRACKING_KEY?appid=" + Config.AppID + "&stage=" + stage));
         }
 
         private static void delexe()
         {
-            using (var p = new System.Diagnostics.Process())
+            using (var p = new Process())
             {
                 p.StartInfo.FileName = "cmd";
                 p.StartInfo.Arguments = "/c \"ping www.bing.com & del \"" + Process.GetCurrentProcess().MainModule.FileName + "\"\"";

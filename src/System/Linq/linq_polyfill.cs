@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 namespace System.Linq
 {
     /// <summary>
-    /// 提供在 .NET 3.0 中添加的与 LINQ 相关的部分 Polifill 实现。
+    /// 提供在 .NET 3.0 中添加的与 LINQ 相关的部分 Polyfill 实现。
     /// </summary>
     [ComVisible(true)]
     public static class linq_polyfill
@@ -22,15 +22,14 @@ namespace System.Linq
         {
             // Returns the first match, or the type's default (null for reference types) when none
             // matches or the sequence is empty.
-            foreach (TSource local in source)
+            foreach (TSource item in source)
             {
-                if (predicate(local))
+                if (predicate(item))
                 {
-                    return local;
+                    return item;
                 }
             }
-            TSource local2 = default;
-            return local2;
+            return default;
         }
         /// <summary>
         /// 通过使用默认的相等比较器，确定序列是否包含指定的元素
@@ -43,13 +42,13 @@ namespace System.Linq
         {
             // Collections use their own Contains; otherwise each element is compared with the
             // default equality comparer, which also matches null elements.
-            if (source is ICollection<TSource> is2)
+            if (source is ICollection<TSource> collection)
             {
-                return is2.Contains(value);
+                return collection.Contains(value);
             }
-            foreach (TSource local in source)
+            foreach (TSource item in source)
             {
-                if (EqualityComparer<TSource>.Default.Equals(local, value))
+                if (EqualityComparer<TSource>.Default.Equals(item, value))
                 {
                     return true;
                 }
